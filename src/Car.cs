@@ -447,6 +447,8 @@ public class Car: MonoBehaviour
 	 			myT.position = dest.position;
 	 			myT.rotation = dest.rotation;
 	 			if (GameManager.instance.can_sfx())	audio_engine.PlayOneShot(teleportAudio);
+	 			// SmoothFollow waits for these to jump the camera after the car.
+	 			GameManager.teleporting = GameManager.teleportingCam = true;
 	 			// Leaving here skips the destroy filter and the clearing of last_trig below, so
 	 			// last_trig keeps the teleport's name until a differently named trigger is
 	 			// entered.
@@ -675,17 +677,16 @@ public class Car: MonoBehaviour
 	public void playCrash(string from) {
 		int no = 0;
 		if (from == "big") {
-			// Random.Range with int bounds excludes the upper bound, so the pick lies between 0
-			// and Length-2.
-			no = Random.Range(0,crashSoundsBig.Length-1);
+			// Random.Range with int bounds excludes the upper bound, so any clip of the set can play.
+			no = Random.Range(0,crashSoundsBig.Length);
 			audio_crash.clip = crashSoundsBig[no];
 		}
 		else if (from == "med") {
-			no = Random.Range(0,crashSoundsMed.Length-1);
+			no = Random.Range(0,crashSoundsMed.Length);
 			audio_crash.clip = crashSoundsMed[no];
 		}
 		else if (from == "sma") {
-			no = Random.Range(0,crashSoundsSmall.Length-1);
+			no = Random.Range(0,crashSoundsSmall.Length);
 			audio_crash.clip = crashSoundsSmall[no];
 		}
 		else audio_crash.clip = crashSoundsSmall[0];
@@ -723,6 +724,7 @@ public class Car: MonoBehaviour
  			
  			if (GameManager.can_start) {
 				myRM = myR.velocity.magnitude;
+				GameManager.speedoRPM = myRM;
 				RAM = myR.angularVelocity.magnitude;
 				
 				if (!offGround) {

@@ -129,7 +129,7 @@ public class Scoring : MonoBehaviour
 				{
 					GUI.Label(new Rect(149f, 35f, 60f, 90f), "DONE", "interface_values_small");
 				}
-				if (GameManager.hangTime < 30)
+				if (GameManager.hangTime < 10)
 				{
 					GUI.Label(new Rect(217f, 10f, 50f, 90f), GameManager.hangTime.ToString().PadLeft(2, '0'), "interface_values_big");
 					GUI.Label(new Rect(221f, 40f, 50f, 90f), "10", "interface_values");
