@@ -185,8 +185,10 @@ namespace UnityEngine
 		{
 			MethodInfo method = b.GetType().GetMethod(message, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 			if (method == null) return;
-			GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, Vector3.one);
-			GUI.color = Color.white;
+			if (message == "OnGUI") {
+				GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, Vector3.one);
+				GUI.color = Color.white;
+			}
 			if (method.Invoke(b, BindingFlags.DoNotWrapExceptions, null, arguments, null) is IEnumerator routine) Resume(b, routine);
 		}
 
