@@ -397,10 +397,11 @@ public class Car: MonoBehaviour
 
     public IEnumerator OnTriggerEnter(Collider collision) {
 		string st = collision.collider.name;
-		// The same collider name is ignored until last_trig is cleared half a second later, so one
-		// pickup cannot score twice on overlapping enters.
-		if (GameManager.last_trig != st) {
-		GameManager.last_trig = st;
+		// The same collider is ignored until last_trig is cleared half a second later, so one
+		// pickup cannot score twice on overlapping enters, while a like-named one still scores.
+		string id = st + collision.collider.GetInstanceID();
+		if (GameManager.last_trig != id) {
+		GameManager.last_trig = id;
 			if (st.IndexOf("sphere_bubble") > -1) {
 				// A bubble only counts when its root object's name equals the next expected
 				// number. Any other bubble costs points through showCollectedError.
@@ -450,8 +451,7 @@ public class Car: MonoBehaviour
 	 			// SmoothFollow waits for these to jump the camera after the car.
 	 			GameManager.teleporting = GameManager.teleportingCam = true;
 	 			// Leaving here skips the destroy filter and the clearing of last_trig below, so
-	 			// last_trig keeps the teleport's name until a differently named trigger is
-	 			// entered.
+	 			// last_trig keeps this teleport until another trigger is entered.
 	 			yield break;
 			}
 			

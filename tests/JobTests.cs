@@ -177,14 +177,13 @@ public class JobTests
 	}
 
 	[Fact]
-	public void A_trigger_name_counts_once_per_half_second_and_only_kept_names_stay()
+	public void A_trigger_counts_once_per_half_second_and_only_kept_names_stay()
 	{
 		Level level = Play();
-		level.Step("enter bonus_100p");
-		level.Step("enter bonus_100p x30");
+		level.Step("enter bonus_100p enter bonus_100p");
 		Assert.Equal(1, GameManager.bon100);
 		level.Step("enter bonus_100p");
-		Assert.Equal(2, GameManager.bon100);
+		Assert.Equal((2, 200, 1), (GameManager.bon100, GameManager.bonScore, GameManager.num_bonuses));
 		Assert.DoesNotContain("destroyed", level.Step("enter padd_1 x30"));
 		Assert.Contains("destroyed rock", level.Step("enter rock"));
 	}

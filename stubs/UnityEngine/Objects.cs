@@ -9,8 +9,13 @@ namespace UnityEngine
 	public class Object
 	{
 		internal bool destroyed;
+		static int made;
+		readonly int id = ++made;
 
 		public virtual string name { get; set; }
+
+		/// <summary>A number of this object's own, unlike its name.</summary>
+		public int GetInstanceID() => id;
 
 		/// <summary>A missing or destroyed object tests false.</summary>
 		public static implicit operator bool(Object o) => (object)o != null && !o.destroyed;
