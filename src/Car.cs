@@ -399,7 +399,7 @@ public class Car: MonoBehaviour
 		string st = collision.collider.name;
 		// The same collider is ignored until last_trig is cleared half a second later, so one
 		// pickup cannot score twice on overlapping enters, while a like-named one still scores.
-		string id = st + collision.collider.GetInstanceID();
+		string id = collision.collider.GetInstanceID().ToString();
 		if (GameManager.last_trig != id) {
 		GameManager.last_trig = id;
 			if (st.IndexOf("sphere_bubble") > -1) {
