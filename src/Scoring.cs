@@ -189,8 +189,4 @@ public class Scoring : MonoBehaviour
 			}
 		}
 	}
-
-	public new void Main()
-	{
-	}
 }

@@ -344,8 +344,4 @@ public class SmoothFollow : MonoBehaviour
 			hDiff += 1f;
 		}
 	}
-
-	public new void Main()
-	{
-	}
 }

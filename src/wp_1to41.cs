@@ -11,8 +11,4 @@ public class wp_1to41 : MonoBehaviour
 	{
 		Gizmos.DrawIcon(transform.position, "add.png");
 	}
-
-	public new void Main()
-	{
-	}
 }

@@ -11,8 +11,4 @@ public class wp_Bonus_100p : MonoBehaviour
 	{
 		Gizmos.DrawIcon(transform.position, "Bonus100p.png");
 	}
-
-	public new void Main()
-	{
-	}
 }

@@ -11,8 +11,4 @@ public class wp_Bonus_5000p : MonoBehaviour
 	{
 		Gizmos.DrawIcon(transform.position, "Bonus5000p.png");
 	}
-
-	public new void Main()
-	{
-	}
 }

@@ -11,8 +11,4 @@ public class wp_Bonus_500p : MonoBehaviour
 	{
 		Gizmos.DrawIcon(transform.position, "Bonus500p.png");
 	}
-
-	public new void Main()
-	{
-	}
 }
