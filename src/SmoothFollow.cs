@@ -25,23 +25,23 @@ public class SmoothFollow : MonoBehaviour
 
 	public float targetHeight;
 
-	public float distance;
+	public float distance = 3.5f;
 
-	public float height;
+	public float height = 1.4f;
 
 	public bool cam_trigger;
 
-	public float heightDamping;
+	public float heightDamping = 6f;
 
-	public float rotationDamping;
+	public float rotationDamping = 6f;
 
-	public float turnFromInput;
+	public float turnFromInput = 25f;
 
 	private float hDiff;
 
 	private RaycastHit hit;
 
-	public LayerMask mask;
+	public LayerMask mask = -1;
 
 	private bool starting;
 
@@ -58,23 +58,6 @@ public class SmoothFollow : MonoBehaviour
 	private Transform myT;
 
 	private Rigidbody myR;
-
-	public SmoothFollow()
-	{
-		cam_change = false;
-		targetHeight = 0f;
-		distance = 3.5f;
-		height = 1.4f;
-		cam_trigger = false;
-		heightDamping = 6f;
-		rotationDamping = 6f;
-		turnFromInput = 25f;
-		hDiff = 0f;
-		mask = -1;
-		starting = false;
-		checkingTrigger = false;
-		amReady = false;
-	}
 
 	public void Awake()
 	{
@@ -131,7 +114,6 @@ public class SmoothFollow : MonoBehaviour
 		}
 		targetRB = target.rigidbody;
 		amReady = true;
-		yield break;
 	}
 
 	public void LateUpdate()
@@ -141,7 +123,7 @@ public class SmoothFollow : MonoBehaviour
 			// This button steps through the views, wrapping from 4 back to 1.
 			if (Input.GetKeyDown("joystick button 4"))
 			{
-				cam = cam + 1;
+				cam++;
 				if (cam > 4)
 				{
 					cam = 1;
@@ -225,28 +207,22 @@ public class SmoothFollow : MonoBehaviour
 			{
 				// Blur and field of view grow with carLogic.myRM. Example: 30 gives blur 0.6 and a
 				// field of view of 85; blur is capped at 0.7 and the field of view at 110.
-				myMotionBlur.blurAmount = Mathf.Clamp((float)carLogic.myRM * 0.02f, 0.2f, 0.7f);
-				Camera.main.fieldOfView = 70f + Mathf.Clamp((float)carLogic.myRM * 0.5f, 0f, 40f);
+				myMotionBlur.blurAmount = Mathf.Clamp(carLogic.myRM * 0.02f, 0.2f, 0.7f);
+				Camera.main.fieldOfView = 70f + Mathf.Clamp(carLogic.myRM * 0.5f, 0f, 40f);
 			}
 			// Height added by collisions eases back to zero over time.
 			if (hDiff > 0f)
 			{
 				hDiff = Mathf.Lerp(hDiff, 0f, Time.deltaTime);
 			}
-			Quaternion rotation;
 			// After a teleport the camera jumps to 3.5 behind on z and 1.4 above the target, then
 			// both flags are cleared so this happens only once.
 			if (GameManager.teleporting && GameManager.teleportingCam)
 			{
-				myT.position = target.position;
-				float z = myT.position.z - 3.5f;
-				Vector3 position = myT.position;
-				position.z = z;
+				Vector3 position = target.position;
+				position.z -= 3.5f;
+				position.y += 1.4f;
 				myT.position = position;
-				float y = myT.position.y + 1.4f;
-				Vector3 vector = myT.position;
-				vector.y = y;
-				myT.position = vector;
 				GameManager.teleporting = false;
 				GameManager.teleportingCam = false;
 			}
@@ -283,33 +259,33 @@ public class SmoothFollow : MonoBehaviour
 						StartCoroutine(makemeaCollider());
 					}
 				}
-				float y = 0f;
+				float wantedRotationAngle = 0f;
 				// A sleeping body gives no velocity to face along, so the heading falls back to 0.
 				if (!targetRB.IsSleeping())
 				{
-					y = Quaternion.LookRotation(targetRB.velocity).eulerAngles.y;
+					wantedRotationAngle = Quaternion.LookRotation(targetRB.velocity).eulerAngles.y;
 				}
-				y += Input.GetAxisRaw("Horizontal") * turnFromInput;
-				float num3 = target.position.y + height;
-				float y2 = myT.eulerAngles.y;
-				float y3 = myT.position.y;
-				y2 = Mathf.LerpAngle(y2, y, rotationDamping * Time.deltaTime);
-				y2 += Input.GetAxisRaw("camPAN") * 15f;
+				wantedRotationAngle += Input.GetAxisRaw("Horizontal") * turnFromInput;
+				float wantedHeight = target.position.y + height;
+				float currentRotationAngle = myT.eulerAngles.y;
+				float currentHeight = myT.position.y;
+				currentRotationAngle = Mathf.LerpAngle(currentRotationAngle, wantedRotationAngle, rotationDamping * Time.deltaTime);
+				currentRotationAngle += Input.GetAxisRaw("camPAN") * 15f;
 				// Height is smoothed on its own and written in after the horizontal lerp, so the
 				// two axes follow at different rates.
-				y3 = Mathf.Lerp(y3, num3 + hDiff, heightDamping * Time.deltaTime);
-                rotation = Quaternion.Euler(0f, y2, 0f);
-                Vector3 position = targetCam.position;
+				currentHeight = Mathf.Lerp(currentHeight, wantedHeight + hDiff, heightDamping * Time.deltaTime);
+				Quaternion rotation = Quaternion.Euler(0f, currentRotationAngle, 0f);
+				Vector3 position = targetCam.position;
 				// The look-at point is copied before targetHeight is added, so the camera aims at
 				// targetCam itself.
-				Vector3 vector = position;
+				Vector3 lookAtPoint = position;
 				position.y += targetHeight;
 				position -= rotation * Vector3.forward * distance;
 				myT.position = Vector3.Lerp(myT.position, position, Time.deltaTime * 6f);
 				Vector3 newPosition = myT.position;
-				newPosition.y = y3;
+				newPosition.y = currentHeight;
 				myT.position = newPosition;
-				myT.LookAt(vector);
+				myT.LookAt(lookAtPoint);
 			}
 			else if (cam == 3)
 			{
