@@ -60,16 +60,13 @@ public class Scoring : MonoBehaviour
 		if (Screen.width < 1024)
 		{
 			// Example: an 800-pixel-wide screen gives dX = 800 / 1024 = 0.78125.
-			dX = (float)Screen.width / 1024f;
-			Vector3 pos = new Vector3(0f, 0f, 0f);
-			Quaternion q = Quaternion.Euler(0, 0, 0);
-			Vector3 s = new Vector3(dX, dX, 1f);
-			tMatrix = Matrix4x4.TRS(pos, q, s);
+			dX = Screen.width / 1024f;
+			tMatrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(dX, dX, 1f));
 		}
 		// Screen size in unscaled GUI units, so bottom-right panels placed against these land at
 		// the true screen corner once tMatrix is applied. Example: 800 / 0.78125 = 1024.
-		screenWidthDX = (int)((float)Screen.width / dX);
-		screenHeightDX = (int)((float)Screen.height / dX);
+		screenWidthDX = (int)(Screen.width / dX);
+		screenHeightDX = (int)(Screen.height / dX);
 	}
 
 	public void OnGUI()
@@ -162,7 +159,7 @@ public class Scoring : MonoBehaviour
 			else
 			{
 				// Modes other than the four listed draw no bottom panel and leave OnGUI here.
-				if (!(GameManager.gameMode == "1to21"))
+				if (GameManager.gameMode != "1to21")
 				{
 					return;
 				}
