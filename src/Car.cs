@@ -268,7 +268,7 @@ public class Car: MonoBehaviour
 					if (!checkWheelsOff()) {
 						// Braking pulls velocity toward zero at a rate of about 5 per second of
 						// frame time. It works only with a wheel touching.
-						myR.velocity = Vector3.Lerp(myR.velocity,new Vector3(0,0,0),Time.deltaTime*5);
+						myR.velocity = Vector3.Lerp(myR.velocity,Vector3.zero,Time.deltaTime*5);
 						var tvolume = myRM;
 						if (myRM > 10) {
 							scriptWheelBL.skidWheel(true);
@@ -332,13 +332,11 @@ public class Car: MonoBehaviour
 					exlight_r.range = motorTorque;
 				}
 				if (GameManager.car_choice == 1) {
-					float tm = motorTorque*0.5f*-1;
 					Vector3 lv = exhaust_r.localVelocity;
-					lv.z = tm;
+					lv.z = motorTorque*-0.5f;
 					exhaust_r.localVelocity = lv;
-					tm = motorTorque*0.5f*-1;
 					lv = exhaust_l.localVelocity;
-					lv.z = tm;
+					lv.z = motorTorque*-0.5f;
 					exhaust_l.localVelocity = lv;
 				}
 			}
@@ -664,7 +662,7 @@ public class Car: MonoBehaviour
 			if (tyreSounds.Length > 0) {
 				int no = Random.Range(0,tyreSounds.Length);
 				audio_tyre.clip = tyreSounds[no];
-				audio_tyre.pitch = 1+Random.Range(0.3f*-1,0.3f);
+				audio_tyre.pitch = 1+Random.Range(-0.3f,0.3f);
 				audio_tyre.Play();
 			}
 		}
@@ -690,7 +688,7 @@ public class Car: MonoBehaviour
 			audio_crash.clip = crashSoundsSmall[no];
 		}
 		else audio_crash.clip = crashSoundsSmall[0];
-		audio_crash.pitch = 1+Random.Range(0.3f*-1,0.3f);
+		audio_crash.pitch = 1+Random.Range(-0.3f,0.3f);
 		audio_crash.Play();
 	}
 	
@@ -808,14 +806,14 @@ public class Car: MonoBehaviour
 			} else {
 				// Until the start signal the body is held asleep with zero velocity.
 				myR.Sleep();
-				myR.velocity = new Vector3(0,0,0);
+				myR.velocity = Vector3.zero;
 			}
 			
 			if (frontWheelSteering) {
 				// 0.011111 is about 1/90, so a 45 degree steering angle gives 0.5. The look
 				// vector's z shrinks as the sideways part grows.
 				float _max = steeringAngle*0.011111f;
-				wheelFL.localRotation = wheelFR.localRotation = Quaternion.LookRotation(new Vector3(steeringInput*_max,0,1.0f+1.0f*-1*Mathf.Abs(steeringInput*_max)));	
+				wheelFL.localRotation = wheelFR.localRotation = Quaternion.LookRotation(new Vector3(steeringInput*_max,0,1.0f-Mathf.Abs(steeringInput*_max)));	
 			}	
 			
 			// Torque is clamped to at least 1 because it is the divisor for drag and for
@@ -840,11 +838,11 @@ public class Car: MonoBehaviour
 			
 	 		// Drag shrinks motorSpeed in proportion to itself, and more so at low torque. With
 	 		// motorSpeed 20, motorDrag 2 and torque 10, it loses 4 per second.
-	 		motorSpeed += (motorSpeed * -1 * motorDrag / motorTorque)*Time.deltaTime;
+	 		motorSpeed += (-motorSpeed * motorDrag / motorTorque)*Time.deltaTime;
 	 		
  		} else {
 			myR.Sleep();
-			myR.velocity = new Vector3(0,0,0);
+			myR.velocity = Vector3.zero;
  		}
  		
  	}
