@@ -157,17 +157,17 @@ public class Car: MonoBehaviour
  	}
  	
  	public bool checkWheelsOff() {
-		bool doret = false;
+		bool allOff = false;
 		// Car choice 5 has no rear-right wheel, so only three wheels are checked. Elsewhere that
 		// wheel is tested for null before use.
 		if (GameManager.car_choice == 5) {
-			if (scriptWheelFL.wheeloff && scriptWheelFR.wheeloff && scriptWheelBL.wheeloff) doret = true; 
+			if (scriptWheelFL.wheeloff && scriptWheelFR.wheeloff && scriptWheelBL.wheeloff) allOff = true; 
 		}
 		else {
-			if (scriptWheelFL.wheeloff && scriptWheelFR.wheeloff && scriptWheelBL.wheeloff && scriptWheelBR.wheeloff) doret = true;
+			if (scriptWheelFL.wheeloff && scriptWheelFR.wheeloff && scriptWheelBL.wheeloff && scriptWheelBR.wheeloff) allOff = true;
 		}
 		
- 		return doret;
+ 		return allOff;
  	}
 	
 	public void OnGUI()
